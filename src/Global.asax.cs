@@ -1,3 +1,4 @@
+using System;
 using System.Web;
 
 namespace ASP
@@ -7,5 +8,14 @@ namespace ASP
     /// </summary>
     public class GlobalParam : HttpApplication
     {
+        /// <summary>
+        /// A session opened with LangID in its first request's query string (PointReport.aspx?LangID=2)
+        /// keeps that language. Without one, Session["LangID"] stays empty and the page's default of 1
+        /// stands.
+        /// </summary>
+        protected void Session_Start(object sender, EventArgs e)
+        {
+            Session["LangID"] = Request.QueryString["LangID"];
+        }
     }
 }
