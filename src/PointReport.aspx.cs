@@ -707,7 +707,7 @@ public partial class ReportPoints_PointReport : System.Web.UI.Page
 
         if (tbMemberCode.Text.Length > 0)
         {
-            url += "&MemberCode=" + member_code;
+            url += "&MemberCode=" + HttpUtility.UrlEncode(member_code);
         }
 
         url += "&ViewAll=" + ((onViewAll) ? ("1") : ("0"));
