@@ -75,6 +75,7 @@ public class PointReportTests
         var site = await Search("9003", rows: "250");
         await site.Press("btnGoToPage", ("tbGoToPage", "2"));
 
+        Assert.Contains("?Page=2&", site.Url);
         var rows = site.Rows("#resultHTML");
         Assert.Equal(100, rows.Length);
         Assert.StartsWith("101|B-101|", rows[0]);
