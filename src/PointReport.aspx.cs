@@ -311,7 +311,7 @@ public partial class ReportPoints_PointReport : System.Web.UI.Page
                 query_total += " AND rs.TotalPoint >= " + pointFrom + " AND rs.TotalPoint <= " + pointTo;
             }
 
-            if (viewZero)
+            if (!viewZero)
             {
                 query += " AND rs.TotalPoint > 0";
                 query_total += " AND rs.TotalPoint > 0";
@@ -826,7 +826,7 @@ public partial class ReportPoints_PointReport : System.Web.UI.Page
                 query += " AND rs.TotalPoint >= " + pointFrom + " AND rs.TotalPoint <= " + pointTo;
             }
 
-            if (onViewZero)
+            if (!onViewZero)
             {
                 query += " AND rs.TotalPoint > 0";
             }

@@ -42,7 +42,7 @@ public class PointReportTests
     [Fact]
     public async Task SearchListsTheMatchingMembersByPoints()
     {
-        var site = await Search("9001", "T-AA", changes: (ZeroPointBox, null));
+        var site = await Search("9001", "T-AA");
 
         Assert.StartsWith(Site.Address + "PointReport.aspx?Page=1&", site.Url);
         Assert.Equal(new[]
@@ -53,6 +53,9 @@ public class PointReportTests
         }, site.Rows("#resultHTML"));
         Assert.True(site.Enabled("btnExportExcel"));
         Assert.True(site.Enabled("btnPrint"));
+
+        await site.Press("btnGenerateReport", (ZeroPointBox, null));
+        Assert.Equal(new[] { "T-AAB", "T-AAA" }, Codes(site));
     }
 
     [Fact]
@@ -84,7 +87,7 @@ public class PointReportTests
     [Fact]
     public async Task ExportSendsTheRowsAsAnExcelAttachment()
     {
-        var site = await Search("9001", "T-AA", changes: (ZeroPointBox, null));
+        var site = await Search("9001", "T-AA");
         await site.Press("btnExportExcel");
 
         Assert.Equal("application/ms-excel", site.Response.Content.Headers.ContentType.MediaType);
@@ -97,7 +100,7 @@ public class PointReportTests
     [Fact]
     public async Task PrintTableHoldsTheReportWithoutTheDetailsColumn()
     {
-        var site = await Search("9001", "T-AA", changes: (ZeroPointBox, null));
+        var site = await Search("9001", "T-AA");
 
         Assert.Equal(site.Rows("#resultHTML").Select(r => r.Substring(0, r.LastIndexOf('|'))), site.Rows("#printResultHTML"));
     }

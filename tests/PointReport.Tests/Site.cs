@@ -58,7 +58,8 @@ public sealed class Site
         {
             if (input.Type is "hidden" or "text" || input.IsChecked)
             {
-                fields[input.Name] = input.Value;
+                // A ticked box without a value attribute is sent as "on", as a browser sends it.
+                fields[input.Name] = input.IsChecked && input.Value == "" ? "on" : input.Value;
             }
         }
         foreach (var select in Page.QuerySelectorAll<IHtmlSelectElement>("select"))
