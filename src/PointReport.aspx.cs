@@ -920,7 +920,7 @@ public partial class ReportPoints_PointReport : System.Web.UI.Page
             // ClearContent discards any page output buffered so far, so the file holds only the
             // table written below.
             Response.ClearContent();
-            Response.AddHeader("content-disposition", "attachment;filename=" + Filename);
+            Response.AddHeader("content-disposition", "attachment;filename=\"" + Filename + "\"");
             Response.Charset = "UTF-8";
             Response.ContentType = "application/ms-excel";
 

@@ -91,7 +91,7 @@ public class PointReportTests
         await site.Press("btnExportExcel");
 
         Assert.Equal("application/ms-excel", site.Response.Content.Headers.ContentType.MediaType);
-        Assert.Matches(@"^attachment;filename=PointReport_Group9001_100Row\(s\)_Search-.+\.xls$",
+        Assert.Matches(@"^attachment;filename=""PointReport_Group9001_100Row\(s\)_Search-.+\.xls""$",
                        site.Response.Content.Headers.NonValidated["Content-Disposition"].ToString());
         Assert.Equal(new[] { "900002|T-AAB", "900001|T-AAA", "900003|T-AAC" },
                      site.Rows("table").Select(r => string.Join("|", r.Split('|').Take(2))));
