@@ -57,7 +57,7 @@ public partial class ReportPoints_PointReport : System.Web.UI.Page
             Session["LangID"] = 1;
         }
 
-        this.alt_langid.Value = Convert.ToString(Session["LangId"]);
+        this.alt_langid.Value = Convert.ToString(Session["LangID"]);
 
         try
         {
@@ -152,7 +152,7 @@ public partial class ReportPoints_PointReport : System.Web.UI.Page
 
                     if (Request.QueryString["PointTo"] != null)
                     {
-                        query_pointTo = Convert.ToDouble(Request.QueryString["pointTo"]);
+                        query_pointTo = Convert.ToDouble(Request.QueryString["PointTo"]);
                         tbPointTo.Text = Convert.ToString(query_pointTo);
                     }
                 }
