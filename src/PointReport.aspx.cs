@@ -94,10 +94,10 @@ public partial class ReportPoints_PointReport : System.Web.UI.Page
 
                 // Each flag counts as set only when its value is exactly 1. A missing key converts
                 // to 0 and so counts as off.
-                bool query_onviewAll = Convert.ToInt32(Request.QueryString["ViewAll"]) == 1 ? true : false;
-                bool query_onviewRange = Convert.ToInt32(Request.QueryString["ViewRange"]) == 1 ? true : false;
-                bool query_onviewZero = Convert.ToInt32(Request.QueryString["ViewZero"]) == 1 ? true : false;
-                bool query_onviewNull = Convert.ToInt32(Request.QueryString["ViewNull"]) == 1 ? true : false;
+                bool query_onviewAll = Convert.ToInt32(Request.QueryString["ViewAll"]) == 1;
+                bool query_onviewRange = Convert.ToInt32(Request.QueryString["ViewRange"]) == 1;
+                bool query_onviewZero = Convert.ToInt32(Request.QueryString["ViewZero"]) == 1;
+                bool query_onviewNull = Convert.ToInt32(Request.QueryString["ViewNull"]) == 1;
 
                 // Page and TotalPage come from the link that was followed. Detect_Condition
                 // compares them to choose the LIMIT size for the last page.
@@ -111,7 +111,7 @@ public partial class ReportPoints_PointReport : System.Web.UI.Page
 
                 if (Request.QueryString["MemberCode"] != null)
                 {
-                    query_memberCode = Convert.ToString(Request.QueryString["MemberCode"]);
+                    query_memberCode = Request.QueryString["MemberCode"];
                     tbMemberCode.Text = query_memberCode;
                 }
 
@@ -452,7 +452,7 @@ public partial class ReportPoints_PointReport : System.Web.UI.Page
                     // first row shows 201.
                     htmlBuilder.Append(
                           "<tr><td style=\"border:1px solid black;\" align=\"center\">"
-                        + (Convert.ToInt32((indexFrom + 1) + i2)).ToString(qtyFormat)
+                        + (indexFrom + 1 + i2).ToString(qtyFormat)
                         + "</td><td style=\"border:1px solid black;\">&nbsp;"
                         + HttpUtility.HtmlEncode(Convert.ToString(tblResult.Rows[i2]["MemberCode"]))
                         + "</td><td style=\"border:1px solid black;\">"
@@ -472,7 +472,7 @@ public partial class ReportPoints_PointReport : System.Web.UI.Page
 
                     printHtmlBuilder.Append(
                           "<tr><td style=\"border:1px solid black;\" align=\"center\">"
-                        + (Convert.ToInt32((indexFrom + 1) + i2)).ToString(qtyFormat)
+                        + (indexFrom + 1 + i2).ToString(qtyFormat)
                         + "</td><td style=\"border:1px solid black;\">&nbsp;"
                         + HttpUtility.HtmlEncode(Convert.ToString(tblResult.Rows[i2]["MemberCode"]))
                         + "</td><td style=\"border:1px solid black;\">"
@@ -535,7 +535,7 @@ public partial class ReportPoints_PointReport : System.Web.UI.Page
                 {
                     if (page > 1)
                     {
-                        pagingBuilder.Append("<td style=\"width:40;\"><a href=\"" + GetUrlPaging(groupId, code, viewAll, row, viewRange, pointFrom, pointTo, viewZero, viewNull, 1, 0, (0 + _LIMITPERPAGE) - 1) + "\">" + (langid == 2 ? "หน้าแรก" : "First") + "</a></td>");
+                        pagingBuilder.Append("<td style=\"width:40;\"><a href=\"" + GetUrlPaging(groupId, code, viewAll, row, viewRange, pointFrom, pointTo, viewZero, viewNull, 1, 0, _LIMITPERPAGE - 1) + "\">" + (langid == 2 ? "หน้าแรก" : "First") + "</a></td>");
                         // Links to the previous page: page 5 gives page 4 with rows 300 to 399.
                         pagingBuilder.Append("<td style=\"width:40;\"><a href=\"" + GetUrlPaging(groupId, code, viewAll, row, viewRange, pointFrom, pointTo, viewZero, viewNull, page - 1, (_LIMITPERPAGE * (page - 1)) - _LIMITPERPAGE, ((_LIMITPERPAGE * (page - 1)) - _LIMITPERPAGE) + (_LIMITPERPAGE - 1)) + "\">" + (langid == 2 ? "หน้าก่อนหน้า" : "Prev") + "</a></td>");
                     }
@@ -568,20 +568,19 @@ public partial class ReportPoints_PointReport : System.Web.UI.Page
                     end = (page == totalpage_result ? totalpage_result : page + (pageRange));
                     end = (end > totalpage_result ? totalpage_result : end);
 
-                    // A window that starts before page 1 is moved to start at 1: start - (start -
-                    // 1) is always 1.
+                    // A window that starts before page 1 is moved to start at 1.
                     if (start < 1)
                     {
                         if (end > totalpage_result)
                         {
                             end = end + start + 3;
                         }
-                        start = start - (start - 1);
+                        start = 1;
                     }
 
                     if (page > _STARTPAGE)
                     {
-                        pagingBuilder.Append("<td style=\"width:40;\"><a href=\"" + GetUrlPaging(groupId, code, viewAll, row, viewRange, pointFrom, pointTo, viewZero, viewNull, 1, 0, (0 + _LIMITPERPAGE) - 1) + "\">" + (langid == 2 ? "หน้าแรก" : "First") + "</a></td>");
+                        pagingBuilder.Append("<td style=\"width:40;\"><a href=\"" + GetUrlPaging(groupId, code, viewAll, row, viewRange, pointFrom, pointTo, viewZero, viewNull, 1, 0, _LIMITPERPAGE - 1) + "\">" + (langid == 2 ? "หน้าแรก" : "First") + "</a></td>");
                         pagingBuilder.Append("<td style=\"width:40;\"><a href=\"" + GetUrlPaging(groupId, code, viewAll, row, viewRange, pointFrom, pointTo, viewZero, viewNull, page - 1, (_LIMITPERPAGE * (page - 1)) - _LIMITPERPAGE, ((_LIMITPERPAGE * (page - 1)) - _LIMITPERPAGE) + (_LIMITPERPAGE - 1)) + "\">" + (langid == 2 ? "หน้าก่อนหน้า" : "Prev") + "</a></td>");
                     }
 
@@ -614,7 +613,7 @@ public partial class ReportPoints_PointReport : System.Web.UI.Page
                 tbGoToPage.Enabled = true;
                 // The placeholder and the range validator both limit Go to page to 1 through the
                 // total page count.
-                tbGoToPage.Attributes.Add("placeholder", (1) + " - " + totalpage_result.ToString());
+                tbGoToPage.Attributes.Add("placeholder", "1 - " + totalpage_result.ToString());
                 vldPageRange.MinimumValue = "1";
                 vldPageRange.MaximumValue = totalpage_result.ToString();
                 btnGoToPage.Visible = true;
@@ -691,7 +690,7 @@ public partial class ReportPoints_PointReport : System.Web.UI.Page
         if (this.cbPoint_PointNull.Checked) { onViewNull = true; }
 
         groupId = Convert.ToInt32(ddlMemberGroup.SelectedValue);
-        member_code = Convert.ToString(tbMemberCode.Text);
+        member_code = tbMemberCode.Text;
         // An empty amount means one default page. Non-numeric text throws here, since
         // Convert.ToInt32 does not validate.
         amount = (onViewAll) ? 0 :
@@ -759,7 +758,7 @@ public partial class ReportPoints_PointReport : System.Web.UI.Page
         if (this.cbPoint_PointNull.Checked) { onViewNull = true; }
 
         groupId = Convert.ToInt32(ddlMemberGroup.SelectedValue);
-        member_code = Convert.ToString(tbMemberCode.Text);
+        member_code = tbMemberCode.Text;
         // Unlike a new search, show-all mode keeps the amount shown in tbAmountRow. GenerateReport
         // sets that to the counted total, so TotalPage in the new link matches the pager.
         amount = (onViewAll) ? ((tbAmountRow.Text.Length > 0) ? Convert.ToInt32(tbAmountRow.Text) : 0) :
@@ -795,7 +794,7 @@ public partial class ReportPoints_PointReport : System.Web.UI.Page
         if (this.cbPoint_PointNull.Checked) { onViewNull = true; }
 
         groupId = Convert.ToInt32(ddlMemberGroup.SelectedValue);
-        member_code = Convert.ToString(tbMemberCode.Text);
+        member_code = tbMemberCode.Text;
         amount = (onViewAll) ? 0 :
                  (tbAmountRow.Text.Length > 0) ? Convert.ToInt32(tbAmountRow.Text) : 0;
 
