@@ -716,7 +716,7 @@ public partial class ReportPoints_PointReport : System.Web.UI.Page
             url += "&RowAmount=" + amount.ToString();
 
             // A new search always starts at rows 0 to 99, the first page.
-            url += "&IndexFrom=0&IndexTo=99";
+            url += "&IndexFrom=0&IndexTo=" + (_LIMITPERPAGE - 1);
         }
 
         url += "&ViewRange=" + ((onViewRange) ? ("1") : ("0"));
