@@ -52,7 +52,7 @@ public partial class ReportPoints_PointReport : System.Web.UI.Page
     {
         // Defaults to 1 (English) when nothing is stored, so the switches below always get 1 or 2
         // on first visit.
-        if (Convert.ToString(Session["LangID"]) == "" || Session["LangID"] == null || Convert.ToString(Session["LangID"]) == string.Empty)
+        if (Convert.ToString(Session["LangID"]) == "")
         {
             Session["LangID"] = 1;
         }
@@ -632,8 +632,7 @@ public partial class ReportPoints_PointReport : System.Web.UI.Page
     private string GetUrlPaging(int groupId, string code, bool viewAll, int row, bool viewRange, double pointFrom, double pointTo,
                                 bool viewZero, bool viewNull, int page, int indexFrom, int indexTo)
     {
-        string result = "";
-        result = "PointReport.aspx";
+        string result = "PointReport.aspx";
 
         result += "?Page=" + page + "&TotalPage=" +
                 (Int32)Math.Round(((Convert.ToDouble(row) / Convert.ToDouble(_LIMITPERPAGE)) + 0.49), MidpointRounding.AwayFromZero) +
